@@ -508,6 +508,7 @@ public class AppController : MonoBehaviour
             // Only the field is set here; it is saved when the LastPlayedLevel property is set or
             // on the next flush.
             lastPlayedLevel = number - 1;
+            SaveManager.SetInt("LastPlayedLevel", lastPlayedLevel);
 
             tracks[number - 1].LoadLevel();
         }
@@ -529,6 +530,7 @@ public class AppController : MonoBehaviour
         {
             _loadedLevel = number;
             lastPlayedLevel = number - 1;
+            SaveManager.SetInt("LastPlayedLevel", lastPlayedLevel);
 
             tracks[number - 1].LoadLevelAsync();
         }
