@@ -11,6 +11,7 @@ public class JobTests
     {
         using (var s = new Session())
         {
+            Assert.Contains("panel LoadingPanel", s.Screen());
             s.Do("wait 0.1");
             Assert.Contains("panel MainMenu", s.Screen());
             Assert.NotNull(AppController.Instance.tracks[0].bundle);
@@ -127,7 +128,11 @@ public class JobTests
         var s = new Session();
         s.Do("wait 0.1", "click 1", "wait 1.1");
         Assert.Contains("label Count3 \"3\"", s.Screen());
-        s.Do("wait 3", "down RightArrow", "down UpArrow", "wait 5");
+        // The camera flies the presentation path round the car, to its place behind it.
+        Assert.True(Camera.main.transform.localPosition.magnitude > 10);
+        s.Do("wait 3");
+        Assert.True(Camera.main.transform.localPosition.magnitude < 0.5f);
+        s.Do("down RightArrow", "down UpArrow", "wait 5");
         Assert.Contains("label Checkpoint \"5/8\"", s.Screen());
         s.Do("wait 3");
         Assert.Contains("label Laps \"2/2\"", s.Screen());
