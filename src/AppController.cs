@@ -265,6 +265,7 @@ public class AppController : MonoBehaviour
 		
 		// First level is always unlocked
 		tracks[0].unlocked = true;
+		tracks[0].SaveProgress();
 	}
 	
 	public void OnApplicationQuit() {

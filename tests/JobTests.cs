@@ -155,6 +155,7 @@ public class JobTests
         using (s.Do("click PauseButton", "click Menu", "wait 0.1"))
         {
             Assert.Equal(0, Player.LoadedLevel);
+            Assert.Contains("panel 1\n", s.Screen());
             using (s = s.Restart())
             {
                 // The track played last is the one the menu's car shows after a restart.
