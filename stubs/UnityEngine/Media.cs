@@ -33,7 +33,6 @@ namespace UnityEngine
 
 		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
 		public void SetTexture(string propertyName, Texture value) { properties[propertyName] = value; }
-		public float GetFloat(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) ? (float)v : 0; }
 	}
 
 	public class Shader : Object { }

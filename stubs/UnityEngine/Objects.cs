@@ -27,7 +27,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object other) { return this == other as Object; }
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
-		public override string ToString() { return name; }
 
 		/// <summary>Takes effect at the end of the frame, or t seconds of game time later.</summary>
 		public static void Destroy(Object obj, float t = 0)
@@ -76,8 +75,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy
 		{
 			get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
