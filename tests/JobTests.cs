@@ -152,15 +152,13 @@ public class JobTests
 
         s.Do("click RetryFinish", "wait 0.1");
         Assert.Contains("label Laps \"0/2\"", s.Screen());
-        using (s.Do("click PauseButton", "click Menu", "wait 0.1"))
+        s.Do("click PauseButton", "click Menu", "wait 0.1");
+        Assert.Equal(0, Player.LoadedLevel);
+        Assert.Contains("panel 1\n", s.Screen());
+        using (s = s.Restart())
         {
-            Assert.Equal(0, Player.LoadedLevel);
-            Assert.Contains("panel 1\n", s.Screen());
-            using (s = s.Restart())
-            {
-                // The track played last is the one the menu's car shows after a restart.
-                Assert.Contains("renderer Presented Body: Blue Paint", s.Do("wait 0.1").Screen());
-            }
+            // The track played last is the one the menu's car shows after a restart.
+            Assert.Contains("renderer Presented Body: Blue Paint", s.Do("wait 0.1").Screen());
         }
     }
 
