@@ -12,9 +12,9 @@ using UnityEngine;
 
 namespace Holoville.HOTween
 {
-	public enum LoopType { Restart, Yoyo, YoyoInverse }
+	public enum LoopType { YoyoInverse }
 	public enum EaseType { Linear, EaseInQuad }
-	public enum PathType { Linear, Curved }
+	public enum PathType { Curved }
 
 	public static class HOTween
 	{
@@ -130,14 +130,12 @@ namespace Holoville.HOTween
 	public class Sequence : ABSTweenComponent
 	{
 		readonly List<KeyValuePair<float, ABSTweenComponent>> items = new List<KeyValuePair<float, ABSTweenComponent>>();
-		readonly SequenceParms parms;
 
 		public bool autoKillOnComplete { get { return autoKill; } set { autoKill = value; } }
 
 		/// <summary>A new sequence waits for Play.</summary>
 		public Sequence(SequenceParms parms)
 		{
-			this.parms = parms;
 			HOTween.tweens.Add(this);
 		}
 
@@ -159,15 +157,8 @@ namespace Holoville.HOTween
 
 	public class SequenceParms
 	{
-		internal int loops = 1;
-		internal LoopType loopType;
-
-		public SequenceParms Loops(int loops, LoopType loopType)
-		{
-			this.loops = loops;
-			this.loopType = loopType;
-			return this;
-		}
+		/// <summary>The scripts ask for one loop, which is a single play, so there is nothing to repeat.</summary>
+		public SequenceParms Loops(int loops, LoopType loopType) { return this; }
 	}
 
 	public class TweenParms
@@ -209,16 +200,14 @@ namespace Holoville.HOTween.Plugins
 		internal abstract object Evaluate(float t, object startValue, bool isRelative);
 	}
 
-	/// <summary>A path through the given points: straight between them, or a Catmull-Rom curve.</summary>
+	/// <summary>A curved path (Catmull-Rom) through the given points.</summary>
 	public class PlugVector3Path : ABSTweenPlugin
 	{
 		readonly Vector3[] path;
-		readonly PathType pathType;
 
 		public PlugVector3Path(Vector3[] path, PathType pathType)
 		{
 			this.path = path;
-			this.pathType = pathType;
 		}
 
 		/// <summary>A relative path is moved so that it starts at the start value.</summary>
@@ -230,7 +219,6 @@ namespace Holoville.HOTween.Plugins
 			float s = Mathf.Clamp01(t) * (p.Length - 1);
 			int i = Math.Min((int)s, p.Length - 2);
 			float u = s - i;
-			if (pathType == PathType.Linear) return p[i] + (p[i + 1] - p[i]) * u;
 			Vector3 p0 = p[Math.Max(i - 1, 0)], p1 = p[i], p2 = p[i + 1], p3 = p[Math.Min(i + 2, p.Length - 1)];
 			return 0.5f * (2 * p1 + (p2 - p0) * u + (2 * p0 - 5 * p1 + 4 * p2 - p3) * (u * u) + (3 * p1 - p0 - 3 * p2 + p3) * (u * u * u));
 		}

@@ -62,7 +62,7 @@ namespace UnityEngine
 			get
 			{
 				if (error != null) throw new InvalidOperationException("The download failed: " + error);
-				return bundle ?? (bundle = new AssetBundle(bytes) { name = Path.GetFileName(url) });
+				return bundle ?? (bundle = new AssetBundle { name = Path.GetFileName(url) });
 			}
 		}
 	}
@@ -70,8 +70,7 @@ namespace UnityEngine
 	/// <summary>The tracks' bundles here are blank placeholders, so a bundle holds no assets.</summary>
 	public class AssetBundle : Object
 	{
-		readonly byte[] data;
-		internal AssetBundle(byte[] data) { this.data = data; }
+		internal AssetBundle() { }
 
 		public Object[] LoadAll() { return new Object[0]; }
 	}
