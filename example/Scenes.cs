@@ -229,6 +229,7 @@ public static class Scenes
         superCamera.lookAtPoint = lookAt;
         superCamera.car = car.transform;
         superCamera.nitroFOV = 75;
+        superCamera.shader = new Shader { name = "Radial Blur" };
         superCamera.presPath = new[]
         {
             Make("PresentationStart", pivot, 6, 0, 16).transform,

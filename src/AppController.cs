@@ -244,8 +244,8 @@ public class AppController : MonoBehaviour
 	
 	public int LastPlayedLevel {
 		get { return lastPlayedLevel; }
-		// Unlike LoadLevel, which only sets the field, this setter writes the value to disk at
-		// once.
+		// Like LoadLevel, this setter puts the value into the save store; it also writes it to
+		// disk at once.
 		set {
 			lastPlayedLevel = value;
 			SaveManager.SetInt("LastPlayedLevel", lastPlayedLevel);
@@ -506,8 +506,7 @@ public class AppController : MonoBehaviour
         else
         {
             _loadedLevel = number;
-            // Only the field is set here; it is saved when the LastPlayedLevel property is set or
-            // on the next flush.
+            // The value goes into the save store here and is written to disk at the next flush.
             lastPlayedLevel = number - 1;
             SaveManager.SetInt("LastPlayedLevel", lastPlayedLevel);
 

@@ -144,9 +144,9 @@ public class LoadLevelProgress : MonoBehaviour {
 			Track t = AppController.Instance.tracks[AppController.Instance.LoadLevelOnStart-1];
 			AppController.Instance.LoadLevelOnStart = -1;
 			if (AppController.Instance.LoadLevelOnStartAsync) {
-				t.LoadLevelAsync ();
+				AppController.Instance.LoadLevelAsync (t.number);
 			} else {
-				t.LoadLevel ();
+				AppController.Instance.LoadLevel (t.number);
 			}
 		}else {
 			introMusic.Play();

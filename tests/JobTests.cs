@@ -64,6 +64,8 @@ public class JobTests
             Assert.Equal(2, Player.LoadedLevel);
             Assert.Equal(-1, AppController.Instance.LoadLevelOnStart);
             Assert.True(second.isReady);
+            Assert.Same(second, AppController.Instance.CurrentTrack);
+            Assert.Contains("renderer Body: Blue Paint", s.Screen());
         }
     }
 
@@ -128,6 +130,7 @@ public class JobTests
         var s = new Session();
         s.Do("wait 0.1", "click 1", "wait 1.1");
         Assert.Contains("label Count3 \"3\"", s.Screen());
+        Assert.DoesNotContain("shader missing!", s.Output);
         // The camera flies the presentation path round the car, to its place behind it.
         Assert.True(Camera.main.transform.localPosition.magnitude > 10);
         s.Do("wait 3");
