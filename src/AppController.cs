@@ -39,7 +39,7 @@ public class AppController : MonoBehaviour
                 else
                 {
                     // FIND SAVED
-                    GameObject controllerObject = Resources.Load<GameObject>("AppController");
+                    GameObject controllerObject = (GameObject)Instantiate(Resources.Load<GameObject>("AppController"));
                     DontDestroyOnLoad(controllerObject);
                     _instance = controllerObject.GetComponent<AppController>();
                 }
@@ -422,7 +422,7 @@ public class AppController : MonoBehaviour
 	public bool Fullscreen 
 	{
 		get {
-			Fullscreen = Screen.fullScreen;
+			fullscreen = Screen.fullScreen;
 			return Screen.fullScreen;
 		}
 		set {
@@ -568,8 +568,8 @@ public class AppController : MonoBehaviour
                 track.LoadTrackData();
 
                 // Tracks are fetched one at a time; the loop polls every half second until this
-                // track's bundle exists before moving to the next.
-                while (track.bundle == null)
+                // track's bundle exists, or its download has failed, before moving to the next.
+                while (track.bundle == null && !track.error)
                 {
                     yield return new WaitForSeconds(0.5f);
                 }
@@ -694,12 +694,13 @@ public class Track
 			WWW download = WWW.LoadFromCacheOrDownload(url, assetBundleVersion);
 			
 			// On an error, isDownloading stays true, so later calls for this track return at once.
-			while (!download.isDone) {
+			while (!download.isDone || !string.IsNullOrEmpty(download.error)) {
                 if (!string.IsNullOrEmpty(download.error))
                 {
                     D.Log(assetName + " - error occured");
                     D.Log(download.error);
                     error = true;
+                    download.Dispose();
                     yield break;
                 }
 
@@ -725,8 +726,10 @@ public class Track
                 isReady = true;
 			} catch (Exception) {
 				D.Log(assetName + " - exception occured");
+				error = true;
 			}
 			
+			download.Dispose();
 			isDownloading = false;
 		}
 	}

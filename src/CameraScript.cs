@@ -50,6 +50,7 @@ public class CameraScript : MonoBehaviour
         transform.LookAt(lookAtPoint);
 
         pastPosition = followPoint.position;
+        lastFollowPosition = followPoint.localPosition;
     }
 
     void LateUpdate()

@@ -86,7 +86,7 @@ public class CarController : MonoBehaviour {
             if(endlessNitro || tankAmount >= Time.deltaTime * this.usePerSec)
             {
                 input = input * this.powerFactor;
-                this.tankAmount -= Time.deltaTime * this.usePerSec;
+                this.tankAmount = Mathf.Max(0, this.tankAmount - Time.deltaTime * this.usePerSec);
                 if(onTankAmountChange != null)
                     onTankAmountChange(TankFulfillment);
                 return true;

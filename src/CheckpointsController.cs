@@ -117,6 +117,7 @@ public class CheckpointsController : MonoBehaviour
         this.endTime = 0;
         this.lap = 0;
         this.checkpointNr = -1;
+        this.raceFinished = false;
     }
 
     public delegate void OnCheckpointReached(int checkpointNr, bool inside, float trackTime, float lapTime);
@@ -173,6 +174,8 @@ public class CheckpointsController : MonoBehaviour
 			}
             else if (this.checkpointNr == -1 && nr == 0)
 			{
+                this.startTime = Time.time;
+                this.lapStartTime = Time.time;
                 if (!inside)
                 {
                     AddPenalty();
@@ -187,8 +190,6 @@ public class CheckpointsController : MonoBehaviour
 #if DEBUG_LOG
                 D.Log("START!");
 #endif
-                this.startTime = Time.time;
-                this.lapStartTime = Time.time;
                 this.checkpointNr = 0;
                 this.lap++;
 			}

@@ -34,14 +34,11 @@ using UnityEngine;
             UnityEngine.Debug.Break();
         }
 
-        /// <summary>
-        /// This calls Debug.Break, the same as Break, and clears nothing.
-        /// </summary>
         [System.Diagnostics.Conditional("DEBUG_LOG")]
         [System.Diagnostics.Conditional("UNITY_EDITOR")]
         public static void ClearDeveloperConsole()
         {
-            UnityEngine.Debug.Break();
+            UnityEngine.Debug.ClearDeveloperConsole();
         }
 
         [System.Diagnostics.Conditional("DEBUG_LOG")]

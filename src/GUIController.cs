@@ -213,8 +213,8 @@ public class GUIController : MonoBehaviour
         this.wrongWay.Disable();
         this.respawnDialog.Hide();
         this.respawnDialog.Disable();
-        this.pauseButton.Hide();
         this.HidePauseMenu();
+        this.pauseButton.Hide();
         this.raceFinishLabel.Show();
         this.raceFinishLabel.BringToFront();
         yield return new WaitForSeconds(this.raceFinishWindowDelay);

@@ -18,6 +18,7 @@ public class Watchdog
     private bool isPaused;
 	public float timeToStarve = 3.0f;
 	private bool isStopped = true;
+	private int eatRun;
 
 	/// <summary>
 	/// With autoStart false the watchdog stays stopped until Start is called.
@@ -28,7 +29,7 @@ public class Watchdog
 		this.starved = starvedAction;
 		this.nourished = nourishedAction;
 		this.coroutineStarter = coroutineStarter;
-		if ( autoStart ) { isStopped = false; coroutineStarter.StartCoroutine( Eat() ); }
+		if ( autoStart ) { isStopped = false; coroutineStarter.StartCoroutine( Eat(eatRun) ); }
 	}
 
 	public bool Starving
@@ -38,9 +39,10 @@ public class Watchdog
 
     public void Stop() { this.isStopped = true; }
     /// <summary>
-    /// Calling Start while the loop is still running starts a second Eat loop alongside it.
+    /// Calling Start while an earlier loop still runs or waits ends that loop at its next check,
+    /// so one Eat loop runs.
     /// </summary>
-    public void Start() { this.isStopped = false; coroutineStarter.StartCoroutine(Eat()); }
+    public void Start() { this.isStopped = false; coroutineStarter.StartCoroutine(Eat(++eatRun)); }
 
     public void SetPaused(bool pause)
     {
@@ -67,15 +69,15 @@ public class Watchdog
         }
     }
     
-	IEnumerator<YieldInstruction> Eat()
+	IEnumerator<YieldInstruction> Eat(int run)
 	{
         // Each start counts as a fresh feed, so starving cannot fire at once.
         this.lastFeed = Time.time;
-	    while ( !isStopped )
+	    while ( !isStopped && run == eatRun )
 	    {
             while ( isPaused )
             {
-                if ( isStopped ) { yield break; }
+                if ( isStopped || run != eatRun ) { yield break; }
                 yield return null;
             }
 

@@ -12,10 +12,18 @@ public class JobTests
         using (var s = new Session())
         {
             Assert.Contains("panel LoadingPanel", s.Screen());
+            // The last track's bundle is not on the server, so its background download fails.
+            Track missing = AppController.Instance.tracks[2];
+            missing.assetName = "NoSuchTrack";
             s.Do("wait 0.1");
             Assert.Contains("panel MainMenu", s.Screen());
             Assert.NotNull(AppController.Instance.tracks[0].bundle);
             Assert.True(AppController.Instance.tracks[0].isReady);
+            s.Do("wait 1");
+            Assert.Contains("NoSuchTrack - error occured", s.Output);
+            Assert.True(missing.error);
+            Assert.False(missing.isReady);
+            Assert.False(AppController.Instance.backgroundDownloadRunning);
         }
     }
 
@@ -143,6 +151,7 @@ public class JobTests
         string finish = s.Screen();
         Assert.Matches("label FinishTime \"Time: 00:1\\d:\\d\\d\"", finish);
         Assert.Contains("label Unlocked", finish);
+        Assert.DoesNotContain("button PauseButton", finish);
         Assert.DoesNotContain("button NextLevel \"Next track\" (disabled)", finish);
         Assert.Contains("Night Rain.locked\tTrue", File.ReadAllText(s.SaveFile));
 
@@ -207,6 +216,7 @@ public class JobTests
             Assert.Contains("panel PauseMenu", paused);
             Assert.Contains("checkbox HQ [x] High quality", paused);
             Assert.Contains("checkbox Sound [x] Sound", paused);
+            Assert.DoesNotContain("Name=Fullscreen", s.Output);
             AudioSource engine = Player.Find("EngineSound").GetComponent<AudioSource>();
             Assert.True(engine.mute);
             float raceTime = Singleton<GameController>.Instance.checkpointsController.CurrentTime;

@@ -50,6 +50,12 @@ public class RuleTests
             Assert.True(AppController.Instance.tracks[1].unlocked);
             checkpoints.timeToBeatLevel = checkpoints.EndTime;
             Assert.False(checkpoints.raceWon);
+
+            // A restarted race runs again, and a start through gate 0's outside keeps its penalty.
+            checkpoints.RestartRace();
+            Assert.Equal(-1, checkpoints.CheckpointNr);
+            Enter(s, "Outside 0 out");
+            Assert.Equal(10, checkpoints.CurrentTime, 3);
         }
     }
 
@@ -116,7 +122,7 @@ public class RuleTests
     [Fact]
     public void RacingTimeDropsHoursAndRoundsHundredths()
     {
-        Assert.Equal("01:05:100", new TimeSpan(0, 2, 1, 5, 996).GetRacingTime());
+        Assert.Equal("01:06:00", new TimeSpan(0, 2, 1, 5, 996).GetRacingTime());
     }
 
     [Fact]

@@ -119,8 +119,9 @@ namespace UnityEngine
 		public static bool developerConsoleVisible { get; set; }
 		public static bool isDebugBuild { get { return true; } }
 
-		// There is no editor to pause and no scene view to draw into.
+		// There is no editor to pause, no developer console to clear and no scene view to draw into.
 		public static void Break() { }
+		public static void ClearDeveloperConsole() { }
 		public static void DebugBreak() { }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

@@ -34,6 +34,26 @@ namespace UnityEngine
 			if (obj != null) Player.destroyQueue.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
 		}
 
+		/// <summary>
+		/// Copies a game object with its components' public fields, then wakes the copy; what sits
+		/// below it is not copied.
+		/// </summary>
+		public static Object Instantiate(Object original)
+		{
+			GameObject source = original as GameObject;
+			if (source == null) throw new ArgumentException("The Object you want to instantiate is null.");
+			Player.building = true;
+			GameObject copy = new GameObject(source.name + "(Clone)");
+			foreach (Component c in source.components.Skip(1))
+			{
+				Component d = copy.AddComponent(c.GetType());
+				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) f.SetValue(d, f.GetValue(c));
+			}
+			Player.building = false;
+			Player.WakeAll();
+			return copy;
+		}
+
 		/// <summary>Keeps the root object of obj, with all below it, through scene loads.</summary>
 		public static void DontDestroyOnLoad(Object obj)
 		{

@@ -53,6 +53,9 @@ namespace UnityEngine
 			return download;
 		}
 
+		/// <summary>Lets go of the downloaded bytes; a bundle already taken stays usable.</summary>
+		public void Dispose() { bytes = null; }
+
 		public bool isDone { get { return true; } }
 		public float progress { get { return 1; } }
 		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
