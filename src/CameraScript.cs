@@ -156,7 +156,7 @@ public class CameraScript : MonoBehaviour
         private float targetFOV;
         private UnityEngine.Camera camera;
         private MonoBehaviour mono;
-        private bool corutineWorking = false;
+        private bool coroutineWorking = false;
 
         public FOVChanger(Camera camera, MonoBehaviour mono)
         {
@@ -170,15 +170,15 @@ public class CameraScript : MonoBehaviour
                 targetFOV = fov;
 
                 // A running coroutine reads the new targetFOV, so only one coroutine is needed.
-                if (!corutineWorking) {
-                    mono.StartCoroutine(fovCorutine());
+                if (!coroutineWorking) {
+                    mono.StartCoroutine(fovCoroutine());
                 }
             }
         }
 
-        private IEnumerator fovCorutine()
+        private IEnumerator fovCoroutine()
         {
-            corutineWorking = true;
+            coroutineWorking = true;
 
             while (camera.fieldOfView != targetFOV) {
                 // Moves 1% of the remaining gap per step, with steps about 0.01 s apart, so the
@@ -187,7 +187,7 @@ public class CameraScript : MonoBehaviour
                 yield return new WaitForSeconds(0.01f);
             }
 
-            corutineWorking = false;
+            coroutineWorking = false;
         }
     }
 }

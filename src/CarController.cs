@@ -39,7 +39,7 @@ public class CarController : MonoBehaviour {
     /// </summary>
     private float maxReverseSpeed = 6.33f;   //22.8 km/h
     private float rotationZToRespawn = 80f;
-    private float rorationXToRespawn = 80f;
+    private float rotationXToRespawn = 80f;
 
 	public float brakingForceOnEnd = 0.99f;
 	public float rearLightOffValue = 0.5f;
@@ -265,7 +265,7 @@ public class CarController : MonoBehaviour {
 
         // Euler angles run from 0 to 360, so a value between 80 and 280 means the car is tilted
         // more than 80° either way on that axis.
-        if ((transform.rotation.eulerAngles.x > rorationXToRespawn && transform.rotation.eulerAngles.x < 360 - rorationXToRespawn)
+        if ((transform.rotation.eulerAngles.x > rotationXToRespawn && transform.rotation.eulerAngles.x < 360 - rotationXToRespawn)
                 || (transform.rotation.eulerAngles.z > rotationZToRespawn && transform.rotation.eulerAngles.z < 360 - rotationZToRespawn))
         {
             Singleton<GameController>.Instance.respawnController.Respawn(1f);

@@ -19,7 +19,7 @@ public class GUIController : MonoBehaviour
     public float pointerMaxAngle = 140.0f;
     Transform pointerTransform;
     float pointerAngle;
-    float prevPoniterAngle;
+    float prevPointerAngle;
 
     Transform car;
     CarSound carSound;
@@ -108,7 +108,7 @@ public class GUIController : MonoBehaviour
     private void Start()
     {
         // Both angles start at rest so the first Lerp does not swing from zero.
-        pointerAngle = prevPoniterAngle = pointerRestAngle;
+        pointerAngle = prevPointerAngle = pointerRestAngle;
     }
 
     private void Update()
@@ -124,8 +124,8 @@ public class GUIController : MonoBehaviour
 
         // Eases the needle 10% toward its target each frame; 0 RPM puts it at rest plus
         // pointerMaxAngle, full RPM at rest minus pointerMaxAngle.
-        pointerAngle = Mathf.Lerp(prevPoniterAngle, (pointerRestAngle - ((carSound.engineRPM / carSound.engineMaxRPM) * (pointerMaxAngle * 2.0f) - pointerMaxAngle)), 0.1f);
-        prevPoniterAngle = pointerAngle;
+        pointerAngle = Mathf.Lerp(prevPointerAngle, (pointerRestAngle - ((carSound.engineRPM / carSound.engineMaxRPM) * (pointerMaxAngle * 2.0f) - pointerMaxAngle)), 0.1f);
+        prevPointerAngle = pointerAngle;
         pointerNeedle.transform.eulerAngles = new Vector3(0, 0, pointerAngle);
 
         // Ground speed from the forward and sideways velocity only, in m/s, times 3.6 for km/h and
