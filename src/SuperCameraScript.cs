@@ -180,7 +180,7 @@ public class SuperCameraScript : MonoBehaviour {
 						transform.localPosition = new Vector3(
 							Mathf.Lerp(transform.localPosition.x, 
 							       sqrVelocity > minSqrV ? 
-							       Function(angle / 90) * -sideFollowFactor * Mathf.Sign(Vector3.Dot(carRigid.velocity, car.right)) : 0, 
+							       EaseOutQuad(angle / 90) * -sideFollowFactor * Mathf.Sign(Vector3.Dot(carRigid.velocity, car.right)) : 0, 
 							       sideFollowSpeed),
 							0,
 							Mathf.Lerp(transform.localPosition.z, -(sqrVelocity * 0.001f * forwardFollowFactor), forwardFollowSpeed)
@@ -215,7 +215,7 @@ public class SuperCameraScript : MonoBehaviour {
 		}
 	}
 
-	private float Function (float x) {
+	private float EaseOutQuad (float x) {
 		if(x < 0) return 0;
 		if(x > 1) return 1;
 		return -Mathf.Pow(x - 1, 2) + 1;
@@ -266,23 +266,23 @@ public class SuperCameraScript : MonoBehaviour {
 		}
 
 		float targetFOV;
-		bool corutineWorking;
+		bool coroutineWorking;
 		public void ChangeFOV (float fov) {
 			if(fov > 0) {
 				targetFOV = fov;
-				if(!corutineWorking) {
-					mono.StartCoroutine(fovCorutine());
+				if(!coroutineWorking) {
+					mono.StartCoroutine(fovCoroutine());
 				}
 			}
 		}
 
-		System.Collections.IEnumerator fovCorutine () {
-			corutineWorking = true;
+		System.Collections.IEnumerator fovCoroutine () {
+			coroutineWorking = true;
 			while(camera.fieldOfView != targetFOV) {
 				camera.fieldOfView = Mathf.Lerp(camera.fieldOfView, targetFOV, 0.01f);
 				yield return new WaitForSeconds(0.01f);
 			}
-			corutineWorking = false;
+			coroutineWorking = false;
 		}
 	}
 }
