@@ -34,26 +34,26 @@ public static class ExternalLinkChecker
             onComplete();
             yield break;
         }
-        var WWW = new WWW(dataUrl);
-        yield return WWW;
+        var www = new WWW(dataUrl);
+        yield return www;
         // On a network error onComplete is never called, and IsBlocked will report blocked.
-        if (!string.IsNullOrEmpty(WWW.error))
+        if (!string.IsNullOrEmpty(www.error))
         {
-            D.LogError(WWW.error);
+            D.LogError(www.error);
             errorDownloading = true;
             yield break;
         }
         // An empty body is marked as an error but still parsed; a null result then throws in the
         // loop.
-        if(string.IsNullOrEmpty(WWW.text))
+        if(string.IsNullOrEmpty(www.text))
             {
                 errorDownloading = true;
-            D.LogError(WWW.text);
+            D.LogError(www.text);
         }
         try
         {
             D.Log("Downloaded Successfully");
-            Settings = JsonConvert.DeserializeObject<SiteSettings>(WWW.text);
+            Settings = JsonConvert.DeserializeObject<SiteSettings>(www.text);
 
             string blockedSites = "Blocked sites:\n";
             foreach (var site in Settings.BlockedURLS)
@@ -67,7 +67,7 @@ public static class ExternalLinkChecker
         {
             errorDownloading = true;
             // A parse failure throws inside the coroutine, so onComplete is not called.
-            throw new Exception("Failed to deserialize: " + WWW.text, ex);
+            throw new Exception("Failed to deserialize: " + www.text, ex);
         }
         onComplete();
     }
@@ -80,7 +80,7 @@ public static class ExternalLinkChecker
         // Throws if called before a download finishes or after one that never set Settings.
         if (Settings == null)
         {
-            throw new InvalidOperationException("MoreGamesSiteChecker data has not been downloaded yet. Call DownloadBlacklist before use.");
+            throw new InvalidOperationException("ExternalLinkChecker data has not been downloaded yet. Call DownloadBlackList before use.");
         }
 
         foreach (var site in Settings.BlockedURLS)
