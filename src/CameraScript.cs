@@ -41,7 +41,7 @@ public class CameraScript : MonoBehaviour
         minDistance = Vector3.Distance(followPoint.position, lookAtPoint.position);
 
         orgFOV = camera.fieldOfView;
-        fovChanger = new CameraScript.FOVChanger (camera, this);
+        fovChanger = new FOVChanger (camera, this);
     }
 
     void Start()

@@ -128,8 +128,8 @@ public class CarController : MonoBehaviour {
         // Shows the respawn dialog if the watchdog goes watchogStarveTime seconds without being
         // fed. It starts paused until driving input is allowed.
         this.watchdog = new Watchdog(watchogStarveTime,
-            new System.Action(Singleton<GameController>.Instance.guiController.ShowRespawnDialog),
-            new System.Action(Singleton<GameController>.Instance.guiController.HideRespawnDialog),
+            Singleton<GameController>.Instance.guiController.ShowRespawnDialog,
+            Singleton<GameController>.Instance.guiController.HideRespawnDialog,
             this,
             true);
         this.watchdog.SetPaused(true);
